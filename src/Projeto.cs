@@ -352,14 +352,14 @@ namespace LegendaSM
                     
                 if (Horas > 10)
                     _msg.AppendLine("Horas não pode ser maior que 10.");
+
+                TimeSpan totalVideo = new TimeSpan(Horas, Minutos, 0);
+                if (totalVideo.TotalSeconds < IntervaloEntreMensagens)
+                    _msg.AppendLine("Intervalo entre mensagens não pode ser maior que o tempo do vídeo.");
             }
 
             if (IntervaloEntreMensagens <= 0)
                 _msg.AppendLine("Intervalo entre mensagens tem que ser maior que zero.");
-
-            TimeSpan totalVideo = new TimeSpan(Horas, Minutos, 0);
-            if (totalVideo.TotalSeconds < IntervaloEntreMensagens)
-                _msg.AppendLine("Intervalo entre mensagens não pode ser maior que o tempo do vídeo.");
 
             if (DuracaoDasMensagens > IntervaloEntreMensagens)
                 _msg.AppendLine("Duração das mensagens não pode ser maior que o intervalo entre elas.");

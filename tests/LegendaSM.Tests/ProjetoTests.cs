@@ -59,11 +59,18 @@ public class ProjetoTests
         ValidationException erro = Assert.Throws<ValidationException>(() => projeto.ValidarDados());
         Assert.Contains("Duração das mensagens não pode ser maior que o intervalo entre elas.", erro.Message);
 
+        string legenda = Path.ChangeExtension(video, ".srt");
+        File.Move(video, legenda);
+        Projeto projetoSrt = Projeto.CreateObject();
+        projetoSrt.VideoFileName = legenda;
+        projetoSrt.Mensagens.Add(NovaMensagem("Sou capaz"));
+        projetoSrt.ValidarDados();
+
         erro = Assert.Throws<ValidationException>(() => Projeto.CreateObject().ValidarDados());
         Assert.Contains("arquivo do vídeo ou legenda está ausente", erro.Message);
         Assert.Contains("Ao menos uma mensagem", erro.Message);
         Assert.Contains("Faltando informar a duração do vídeo.", erro.Message);
         Assert.Contains("Intervalo entre mensagens não pode ser maior que o tempo do vídeo.", erro.Message);
-        File.Delete(video);
+        File.Delete(legenda);
     }
 }
