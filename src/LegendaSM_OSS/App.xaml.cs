@@ -1,4 +1,5 @@
 using System.Windows;
+using Microsoft.Win32;
 
 namespace LegendaSM
 {
@@ -9,11 +10,10 @@ namespace LegendaSM
     {
         public const string Title = "LegendaSM";
 
-        static CommonApplicationData _CommonApplicationData = new CommonApplicationData("Lorsavan", "LegendaSM");
         /// <summary>
         /// Pasta de dados comum do programa.
         /// </summary>
-        public static CommonApplicationData CommonApplicationData { get { return _CommonApplicationData; } }
+        public static CommonApplicationData CommonApplicationData { get; } = new CommonApplicationData("Lorsavan", "LegendaSM");
 
         /// <summary>
         /// Registro em vigor: não registrado ao iniciar.
@@ -28,36 +28,27 @@ namespace LegendaSM
 
         public static bool ShowOpenFileDialog(string title, string filter, out string[] fileNames, string fileName, bool multiselect, string initialDirectory)
         {
-            Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
-            dlg.Title = title;
-            dlg.Filter = filter;
-            dlg.FileName = fileName;
-            dlg.Multiselect = multiselect;
-            dlg.InitialDirectory = initialDirectory;
-            fileNames = null;
-            if (dlg.ShowDialog() != true)
-            {
-                return false;
-            }
-            fileNames = dlg.FileNames;
-            return true;
+            OpenFileDialog dlg = new OpenFileDialog() { Multiselect = multiselect };
+            bool ok = ShowFileDialog(dlg, title, filter, fileName, initialDirectory);
+            fileNames = ok ? dlg.FileNames : null;
+            return ok;
         }
 
         public static bool ShowSaveFileDialog(string title, string filter, out string fileName, string defaultFileName, string initialDirectory, bool overwritePrompt)
         {
-            Microsoft.Win32.SaveFileDialog dlg = new Microsoft.Win32.SaveFileDialog();
+            SaveFileDialog dlg = new SaveFileDialog() { OverwritePrompt = overwritePrompt };
+            bool ok = ShowFileDialog(dlg, title, filter, defaultFileName, initialDirectory);
+            fileName = ok ? dlg.FileName : null;
+            return ok;
+        }
+
+        static bool ShowFileDialog(FileDialog dlg, string title, string filter, string fileName, string initialDirectory)
+        {
             dlg.Title = title;
             dlg.Filter = filter;
-            dlg.FileName = defaultFileName;
+            dlg.FileName = fileName;
             dlg.InitialDirectory = initialDirectory;
-            dlg.OverwritePrompt = overwritePrompt;
-            fileName = null;
-            if (dlg.ShowDialog() != true)
-            {
-                return false;
-            }
-            fileName = dlg.FileName;
-            return true;
+            return dlg.ShowDialog() == true;
         }
     }
 }
