@@ -944,7 +944,7 @@ namespace LegendaSM
                             throw new Exception("O arquivo parece não ser um arquivo de legendas '.srt', o tipo que é o manipulável pelo LegendaSM.");
                         }
                         float _seconds = 0;
-                        if (!float.TryParse(rxNumerals[2].Value, out _seconds))
+                        if (!float.TryParse(rxNumerals[2].Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.GetCultureInfo("pt-BR"), out _seconds))
                         {
                             throw new Exception("O arquivo parece não ser um arquivo de legendas '.srt', o tipo que é o manipulável pelo LegendaSM.");
                         }
@@ -1024,7 +1024,7 @@ namespace LegendaSM
                         throw new Exception("O arquivo parece não ser um arquivo de legendas '.srt', o tipo que é o manipulável pelo LegendaSM.");
                     }
                     float _seconds2 = 0;
-                    if (!float.TryParse(rxNumerals2[2].Value, out _seconds2))
+                    if (!float.TryParse(rxNumerals2[2].Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.GetCultureInfo("pt-BR"), out _seconds2))
                     {
                         throw new Exception("O arquivo parece não ser um arquivo de legendas '.srt', o tipo que é o manipulável pelo LegendaSM.");
                     }
@@ -1056,7 +1056,7 @@ namespace LegendaSM
             TimeSpan tsIni = new TimeSpan(0, hora, minuto, sec, msec);
             TimeSpan tsEnd = tsIni + new TimeSpan(0, 0, 0, 0, (int)Math.Round(duracao * 1000));
             sb.AppendLine(numerador.ToString());
-            string str = string.Format("{0:D2}:{1:D2}:{2:0#.000} --> {3:D2}:{4:D2}:{5:0#.000}", tsIni.Hours, tsIni.Minutes, tsIni.Seconds + (tsIni.Milliseconds / 1000.0f), tsEnd.Hours, tsEnd.Minutes, tsEnd.Seconds + (tsEnd.Milliseconds / 1000.0f));
+            string str = string.Format(System.Globalization.CultureInfo.GetCultureInfo("pt-BR"), "{0:D2}:{1:D2}:{2:0#.000} --> {3:D2}:{4:D2}:{5:0#.000}", tsIni.Hours, tsIni.Minutes, tsIni.Seconds + (tsIni.Milliseconds / 1000.0f), tsEnd.Hours, tsEnd.Minutes, tsEnd.Seconds + (tsEnd.Milliseconds / 1000.0f));
             sb.AppendLine(str);
             sb.AppendLine(textoMsg);
             sb.AppendLine();
