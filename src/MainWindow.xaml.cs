@@ -900,23 +900,23 @@ namespace LegendaSM
 
         void IntercalarLegendas(string legendafilename, bool comregistro)
         {
-            string raio = @"\d\d\:\d\d\:\d\d\,\d\d\d(?<=\d+)\s-->\s\d\d\:\d\d\:\d\d\,\d\d\d";
-            string fulgor = @"\n+[\d]+\n+\d\d\:\d\d\:\d\d\,\d\d\d\s-->\s\d\d\:\d\d\:\d\d\,\d\d\d";
+            string padraoTempos = @"\d\d\:\d\d\:\d\d\,\d\d\d\s-->\s\d\d\:\d\d\:\d\d\,\d\d\d";
+            string padraoInicioDeItem = @"\n+[\d]+\n+\d\d\:\d\d\:\d\d\,\d\d\d\s-->\s\d\d\:\d\d\:\d\d\,\d\d\d";
 
             string txtSRT = System.IO.File.ReadAllText(legendafilename);
             txtSRT = txtSRT.Replace("\r", "");
             txtSRT = txtSRT.Replace("\t", "");
             txtSRT = txtSRT.Replace("\0", "");
-            int msgIndex = 1;
+            int numerador = 1;
             StringBuilder sbNovo = new StringBuilder();
-            System.Text.RegularExpressions.MatchCollection mcHours = System.Text.RegularExpressions.Regex.Matches(txtSRT, raio);
+            System.Text.RegularExpressions.MatchCollection mcHours = System.Text.RegularExpressions.Regex.Matches(txtSRT, padraoTempos);
             if (mcHours.Count == 0)
             {
                 throw new Exception("O arquivo parece não ser um arquivo de legendas '.srt', o tipo que é o manipulável pelo LegendaSM.");
             }
-            System.Text.RegularExpressions.MatchCollection arrTexts = System.Text.RegularExpressions.Regex.Matches(txtSRT, fulgor);
-            TimeSpan IniItem = TimeSpan.Zero;
-            TimeSpan FinalItem = TimeSpan.Zero;
+            System.Text.RegularExpressions.MatchCollection arrTexts = System.Text.RegularExpressions.Regex.Matches(txtSRT, padraoInicioDeItem);
+            TimeSpan FinalUltimoItem = TimeSpan.Zero;
+            TimeSpan InicioItemAtual = TimeSpan.Zero;
             TimeSpan FinalMensagem = TimeSpan.Zero;
             int indexMsg = 0;
             int CntMsg = ObjProjeto.Mensagens.Count;
@@ -925,8 +925,8 @@ namespace LegendaSM
                 for (int i = 0; i < mcHours.Count; i++)
                 {
                     string InHourValue = mcHours[i].Value;
-                    int read = InHourValue.IndexOf(" --> ");
-                    System.Text.RegularExpressions.MatchCollection rxNumerals = System.Text.RegularExpressions.Regex.Matches(InHourValue.Substring(0, read), @"[\d\,]+");
+                    int posicao = InHourValue.IndexOf(" --> ");
+                    System.Text.RegularExpressions.MatchCollection rxNumerals = System.Text.RegularExpressions.Regex.Matches(InHourValue.Substring(0, posicao), @"[\d\,]+");
                     if (rxNumerals.Count != 3)
                     {
                         throw new Exception("O arquivo parece não ser um arquivo de legendas '.srt', o tipo que é o manipulável pelo LegendaSM.");
@@ -950,19 +950,19 @@ namespace LegendaSM
                         }
                         int sec = (int)Math.Truncate(_seconds);
                         float msec = _seconds - sec;
-                        FinalItem = new TimeSpan(0, _hours, _minutes, sec, (int)(msec * 1000f));
+                        InicioItemAtual = new TimeSpan(0, _hours, _minutes, sec, (int)(msec * 1000f));
                     }
-                    if (PodeInserirMensagem(comregistro, IniItem, FinalMensagem, ObjProjeto.IntervaloEntreMensagens, ObjProjeto.DuracaoDasMensagens, FinalItem))
+                    if (PodeInserirMensagem(comregistro, FinalUltimoItem, FinalMensagem, ObjProjeto.IntervaloEntreMensagens, ObjProjeto.DuracaoDasMensagens, InicioItemAtual))
                     {
                         do
                         {
-                            int mmllis = (int)Math.Round(FinalMensagem.TotalMilliseconds) + (ObjProjeto.IntervaloEntreMensagens * 1000);
-                            if (IniItem.TotalMilliseconds > mmllis)
+                            int millis = (int)Math.Round(FinalMensagem.TotalMilliseconds) + (ObjProjeto.IntervaloEntreMensagens * 1000);
+                            if (FinalUltimoItem.TotalMilliseconds > millis)
                             {
-                                mmllis = (int)Math.Round(IniItem.TotalMilliseconds + 1);
+                                millis = (int)Math.Round(FinalUltimoItem.TotalMilliseconds + 1);
                             }
-                            TimeSpan finalMsgSpan = new TimeSpan(0, 0, 0, 0, mmllis);
-                            FinalMensagem = InsereMensagem(sbNovo, msgIndex, ObjProjeto.Mensagens[indexMsg].Texto, finalMsgSpan.Hours, finalMsgSpan.Minutes, finalMsgSpan.Seconds + (finalMsgSpan.Milliseconds / 1000.0f), ObjProjeto.DuracaoDasMensagens);
+                            TimeSpan inicioMsgSpan = new TimeSpan(0, 0, 0, 0, millis);
+                            FinalMensagem = InsereMensagem(sbNovo, numerador, ObjProjeto.Mensagens[indexMsg].Texto, inicioMsgSpan.Hours, inicioMsgSpan.Minutes, inicioMsgSpan.Seconds + (inicioMsgSpan.Milliseconds / 1000.0f), ObjProjeto.DuracaoDasMensagens);
 
                             if (indexMsg == CntMsg - 1)
                             {
@@ -972,13 +972,13 @@ namespace LegendaSM
                             {
                                 indexMsg++;
                             }
-                            msgIndex++;
+                            numerador++;
                         }
-                        while ((FinalMensagem + new TimeSpan(0, 0, 0, 0, (int)((ObjProjeto.IntervaloEntreMensagens + ObjProjeto.DuracaoDasMensagens) * 1000))) <= FinalItem);
+                        while ((FinalMensagem + new TimeSpan(0, 0, 0, 0, (int)((ObjProjeto.IntervaloEntreMensagens + ObjProjeto.DuracaoDasMensagens) * 1000))) <= InicioItemAtual);
                     }
                     //Localate the text block then Gets the texts of each item
-                    read = mcHours[i].Index + mcHours[i].Length;
-                    int nextbreakline_inc = read;
+                    posicao = mcHours[i].Index + mcHours[i].Length;
+                    int nextbreakline_inc = posicao;
                     int nextbreakline;
                     while (true)
                     {
@@ -1000,15 +1000,14 @@ namespace LegendaSM
                     }
 
                     // Adiciona o item da legenda original
-                    sbNovo.AppendLine(msgIndex.ToString());
-                    msgIndex++;
+                    sbNovo.AppendLine(numerador.ToString());
+                    numerador++;
                     sbNovo.AppendLine(mcHours[i].Value);
                     sbNovo.AppendLine(text);
                     sbNovo.AppendLine();
 
-                    string inHourValue = mcHours[i].Value;
-                    read = inHourValue.IndexOf("--> ") + 4;
-                    System.Text.RegularExpressions.MatchCollection rxNumerals2 = System.Text.RegularExpressions.Regex.Matches(inHourValue.Substring(read), @"[\d\,]+");
+                    posicao = InHourValue.IndexOf("--> ") + 4;
+                    System.Text.RegularExpressions.MatchCollection rxNumerals2 = System.Text.RegularExpressions.Regex.Matches(InHourValue.Substring(posicao), @"[\d\,]+");
                     if (rxNumerals2.Count != 3)
                     {
                         throw new Exception("O arquivo parece não ser um arquivo de legendas '.srt', o tipo que é o manipulável pelo LegendaSM.");
@@ -1030,7 +1029,7 @@ namespace LegendaSM
                     }
                     int sec2 = (int)Math.Truncate(_seconds2);
                     float msec2 = _seconds2 - sec2;
-                    IniItem = new TimeSpan(0, _hours2, _minutes2, sec2, (int)Math.Round(msec2 * 1000f));
+                    FinalUltimoItem = new TimeSpan(0, _hours2, _minutes2, sec2, (int)Math.Round(msec2 * 1000f));
                 }
             }
 
@@ -1063,20 +1062,20 @@ namespace LegendaSM
             return tsEnd;
         }
 
-        bool PodeInserirMensagem(bool comregistro, TimeSpan FinalUltimoItem, TimeSpan FinalUltiMsg, int intervamoMsg, float durMsg, TimeSpan InicioItemAtual)
+        bool PodeInserirMensagem(bool comregistro, TimeSpan FinalUltimoItem, TimeSpan FinalUltiMsg, int intervaloMsg, float durMsg, TimeSpan InicioItemAtual)
         {
-            int mmllis = (int)Math.Round(FinalUltiMsg.TotalMilliseconds) + (intervamoMsg * 1000);
-            if (FinalUltimoItem.TotalMilliseconds > mmllis)
+            int millis = (int)Math.Round(FinalUltiMsg.TotalMilliseconds) + (intervaloMsg * 1000);
+            if (FinalUltimoItem.TotalMilliseconds > millis)
             {
-                mmllis = (int)Math.Round(FinalUltimoItem.TotalMilliseconds + 1);
+                millis = (int)Math.Round(FinalUltimoItem.TotalMilliseconds + 1);
             }
 
-            if (mmllis >= (int)Math.Round(InicioItemAtual.TotalMilliseconds))
+            if (millis >= (int)Math.Round(InicioItemAtual.TotalMilliseconds))
             {
                 return false;
             }
 
-            if ((mmllis + (int)Math.Round(durMsg * 1000f)) >= Math.Round(InicioItemAtual.TotalMilliseconds))
+            if ((millis + (int)Math.Round(durMsg * 1000f)) >= Math.Round(InicioItemAtual.TotalMilliseconds))
             {
                 return false;
             }
