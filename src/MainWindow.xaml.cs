@@ -531,22 +531,22 @@ namespace LegendaSM
                     ObjProjeto.VideoFileName = arrFileName[0];
 
                     // Obter a duração do arquio de vídeo.
-                    Type reader;
-                    reader = System.Type.GetTypeFromCLSID(new Guid("{6BF52A52-394A-11D3-B153-00C04F79FAA6}"));
-                    WMPLib.WindowsMediaPlayer player = (WMPLib.WindowsMediaPlayer)Activator.CreateInstance(reader);
-                    double test = player.newMedia(arrFileName[0]).duration;
+                    Type playerType;
+                    playerType = System.Type.GetTypeFromCLSID(new Guid("{6BF52A52-394A-11D3-B153-00C04F79FAA6}"));
+                    WMPLib.WindowsMediaPlayer player = (WMPLib.WindowsMediaPlayer)Activator.CreateInstance(playerType);
+                    double duracao = player.newMedia(arrFileName[0]).duration;
                     int minutos = 0;
-                    double segundos = test % (60);
-                    if (test - segundos >= 60)
+                    double segundos = duracao % 60;
+                    if (duracao - segundos >= 60)
                     {
-                        minutos = (int)((test - segundos) / 60);
+                        minutos = (int)((duracao - segundos) / 60);
                     }
-                    int horas0 = minutos % 60;
-                    if (minutos - horas0 >= 60)
+                    int minutosRestantes = minutos % 60;
+                    if (minutos - minutosRestantes >= 60)
                     {
-                        ObjProjeto.Horas = (minutos - horas0) / 60;
+                        ObjProjeto.Horas = (minutos - minutosRestantes) / 60;
                     }
-                    ObjProjeto.Minutos = horas0;
+                    ObjProjeto.Minutos = minutosRestantes;
                     string ext = System.IO.Path.GetExtension(ObjProjeto.VideoFileName);
                     if (!string.IsNullOrWhiteSpace(ext) && ext.ToUpper() == ".SRT")
                     {
