@@ -621,7 +621,7 @@ namespace LegendaSM
         {
             try
             {
-                using (var hour = new WpfHourGlass())
+                using (new WpfHourGlass())
                 {
                     ObjProjeto.Mensagens.Select(o =>
                     {
@@ -691,7 +691,6 @@ namespace LegendaSM
 
                     long numeradorDaMsg = 1;
                     DateTime baseDate = new DateTime(2021, 11, 30, 0, 0, 0); // Sem nenhum Miliseconds
-                    DateTime baseDay = new DateTime(2021, 11, 30, 0, 0, 0);
                     DateTime endDay = baseDate.AddSeconds(ObjProjeto.DuracaoDasMensagens);
                     DateTime dtFimVideo = new DateTime(2021, 11, 30, ObjProjeto.Horas, ObjProjeto.Minutos, 0);
                     string desc = "";
@@ -861,8 +860,7 @@ namespace LegendaSM
                 {
                     if (item.Selecionada)
                     {
-                        string strMaiusc = item.Texto.ToUpper();
-                        item.Texto = strMaiusc;
+                        item.Texto = item.Texto.ToUpper();
                     }
                 }
             }
@@ -876,8 +874,7 @@ namespace LegendaSM
                 {
                     if (item.Selecionada)
                     {
-                        string strMinusc = item.Texto.ToLower();
-                        item.Texto = strMinusc;
+                        item.Texto = item.Texto.ToLower();
                     }
                 }
             }
