@@ -428,14 +428,14 @@ namespace LegendaSM
             this.InputBindings.Add(ib);
             ib = new InputBinding(SairCommand, new KeyGesture(Key.F4, ModifierKeys.Alt));
             this.InputBindings.Add(ib);
-            #region Shortcut for Mannual and Registration
+            #region Shortcut for Manual and Registration
             ib = new InputBinding(ManualCommand, new KeyGesture(Key.M, ModifierKeys.Control));
             this.InputBindings.Add(ib);
             ib = new InputBinding(VideoCommand, new KeyGesture(Key.O, ModifierKeys.Control));
             this.InputBindings.Add(ib);
             ib = new InputBinding(RegistrarCommand, new KeyGesture(Key.R, ModifierKeys.Control));
             this.InputBindings.Add(ib);
-            #endregion Shortcut for Mannual and Registration
+            #endregion Shortcut for Manual and Registration
             CommandManager.InvalidateRequerySuggested();
 
         }
@@ -691,7 +691,7 @@ namespace LegendaSM
 
                     long numeradorDaMsg = 1;
                     DateTime baseDate = new DateTime(2021, 11, 30, 0, 0, 0); // Sem nenhum Miliseconds
-                    DateTime endDay = baseDate.AddSeconds(ObjProjeto.DuracaoDasMensagens);
+                    DateTime endDate = baseDate.AddSeconds(ObjProjeto.DuracaoDasMensagens);
                     DateTime dtFimVideo = new DateTime(2021, 11, 30, ObjProjeto.Horas, ObjProjeto.Minutos, 0);
                     string desc = "";
                     int indexMessage = 0;
@@ -699,13 +699,13 @@ namespace LegendaSM
                     while (baseDate < dtFimVideo)
                     {
                         sb.AppendLine(numeradorDaMsg.ToString());
-                        desc = string.Format("{0:HH}:{1:mm}:{2:ss},{3:fff} --> {4:HH}:{5:mm}:{6:ss},{7:fff}", baseDate, baseDate, baseDate, baseDate, endDay, endDay, endDay, endDay);
+                        desc = string.Format("{0:HH}:{1:mm}:{2:ss},{3:fff} --> {4:HH}:{5:mm}:{6:ss},{7:fff}", baseDate, baseDate, baseDate, baseDate, endDate, endDate, endDate, endDate);
                         sb.AppendLine(desc);
                         sb.AppendLine(ObjProjeto.Mensagens[indexMessage].Texto);
                         sb.AppendLine();
 
-                        baseDate = endDay.AddSeconds(ObjProjeto.IntervaloEntreMensagens);
-                        endDay = baseDate.AddSeconds(ObjProjeto.DuracaoDasMensagens);
+                        baseDate = endDate.AddSeconds(ObjProjeto.IntervaloEntreMensagens);
+                        endDate = baseDate.AddSeconds(ObjProjeto.DuracaoDasMensagens);
                         indexMessage++;
                         if (indexMessage >= ObjProjeto.Mensagens.Count)
                         {

@@ -367,9 +367,9 @@ namespace LegendaSM
             if (DuracaoDasMensagens <= 0)
                 _msg.AppendLine("Duração das mensagens tem que ser maior que zero.");
 
-            String about = _msg.ToString();
-            if (about.Length > 0)
-                throw new ValidationException(about);
+            String erros = _msg.ToString();
+            if (erros.Length > 0)
+                throw new ValidationException(erros);
         }
 
         public void OnXmlDeserialization(object sender)
